@@ -1,0 +1,3 @@
+namespace Algol60Core.Syntax;
+
+internal enum AlgolType { Integer, Real }

@@ -1,0 +1,5 @@
+namespace Algol60Core.Syntax;
+
+internal abstract record class AlgolExpression(int Line, int Column) : AlgolNode(Line, Column)
+{
+}

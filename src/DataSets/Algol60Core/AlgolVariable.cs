@@ -1,0 +1,5 @@
+namespace Algol60Core.Syntax;
+
+internal sealed record class AlgolVariable(string Name, int AtLine, int AtColumn) : AlgolExpression(AtLine, AtColumn)
+{
+}
