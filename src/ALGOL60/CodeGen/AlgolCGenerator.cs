@@ -37,11 +37,11 @@ internal static class AlgolCGenerator
             else if (statement is AlgolIf conditional)
             {
                 output.Append(indent).Append("if (").Append(Expression(conditional.Condition)).AppendLine(") {");
-                EmitStatements(output, [.. conditional.Then], depth + 1);
+                EmitStatements(output, [conditional.Then], depth + 1);
                 if (conditional.Else is not null)
                 {
                     output.Append(indent).AppendLine("} else {");
-                    EmitStatements(output, [.. conditional.Else], depth + 1);
+                    EmitStatements(output, [conditional.Else], depth + 1);
                 }
                 output.Append(indent).AppendLine("}");
             }

@@ -1,5 +1,5 @@
 namespace Algol60Core.Syntax;
 
-internal sealed record class AlgolIf(AlgolExpression Condition, AlgolStatement Then, AlgolStatement Else, int AtLine, int AtColumn) : AlgolStatement(AtLine, AtColumn)
+internal sealed record class AlgolIf(AlgolExpression Condition, AlgolStatement Then, AlgolStatement? Else, int AtLine, int AtColumn) : AlgolStatement(AtLine, AtColumn)
 {
 }
