@@ -1,3 +1,4 @@
+using System.Diagnostics;
 using Xunit;
 
 namespace Algol60Core.Tests;
@@ -36,5 +37,30 @@ public class ProgramTests
     {
         var result = Start(source);
         Assert.Equal((1, "", result.File + report + "\n"), (result.Exit, result.Out, result.Error));
+    }
+
+    [Fact]
+    public void TranslatedProgramRunsWithTheRuntime()
+    {
+        var result = Start(
+            "BEGIN INTEGER i; REAL x;",
+            "  i := 4; x := i * 2.5 + 1.5;",
+            "  IF x > 10 THEN PRINT(x) ELSE PRINT(0); OUT(x * 100000);",
+            "  IF i <> 4 THEN OUT(1) ELSE BEGIN OUT(-i); BEGIN PRINT(i + 1) END END",
+            "END");
+        var c = Path.ChangeExtension(result.File, ".c");
+        var binary = Path.ChangeExtension(result.File, null);
+        File.WriteAllText(c, result.Out);
+        Assert.Equal("", Run("cc", "-include", Path.Combine(AppContext.BaseDirectory, "rb_console.c"), c, "-o", binary));
+        Assert.Equal("11.5\n1150000\n-4\n5\n", Run(binary));
+    }
+
+    private static string Run(string command, params string[] arguments)
+    {
+        using var process = Process.Start(new ProcessStartInfo(command, arguments) { RedirectStandardOutput = true })!;
+        var output = process.StandardOutput.ReadToEnd();
+        process.WaitForExit();
+        Assert.Equal(0, process.ExitCode);
+        return output;
     }
 }
