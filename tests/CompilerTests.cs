@@ -17,14 +17,14 @@ public class CompilerTests
     {
         var c = Compile("BEGIN\n  INTEGER i, j;\n  REAL x;\n  i := 12; x := 2.5 * .5 + 1.5E3;\n  PRINT(i);\n  OUT(x)\nEND.");
         Assert.Equal(
-            "int main(void)\n{\n    int alg_i, alg_j;\n    double alg_x;\n    alg_i = 12;\n    alg_x = ((2.5 * .5) + 1.5E3);\n" +
+            "int main(void)\n{\n    int alg_i, alg_j;\n    double alg_x;\n    alg_i = (int)floor(12 + 0.5);\n    alg_x = ((2.5 * .5) + 1.5E3);\n" +
             "    rb_console_write_number((double)(alg_i));\n    rb_console_newline();\n" +
             "    rb_console_write_number((double)(alg_x));\n    rb_console_newline();\n    return 0;\n}\n", c);
     }
 
     [Theory]
     [InlineData("a - b - c", "((alg_a - alg_b) - alg_c)")]
-    [InlineData("a + b * c / 2", "(alg_a + ((alg_b * alg_c) / 2))")]
+    [InlineData("a + b * c / 2", "(alg_a + ((alg_b * alg_c) / (double) 2))")]
     [InlineData("-(a + b) * +c", "((-(alg_a + alg_b)) * (+alg_c))")]
     public void ExpressionsKeepPrecedenceAssociativityAndSign(string expression, string c) =>
         Assert.Equal($"rb_console_write_number((double)({c}));", Print(expression));
@@ -42,16 +42,16 @@ public class CompilerTests
     {
         var c = Compile("BEGIN INTEGER a; IF a < 1 THEN BEGIN a := 1; PRINT(a) END ELSE a := 2; IF a > 1 THEN a := 3 END");
         Assert.Contains(
-            "    if ((alg_a < 1)) {\n        {\n            alg_a = 1;\n            rb_console_write_number((double)(alg_a));\n" +
-            "            rb_console_newline();\n        }\n    } else {\n        alg_a = 2;\n    }\n" +
-            "    if ((alg_a > 1)) {\n        alg_a = 3;\n    }\n    return 0;", c);
+            "    if ((alg_a < 1)) {\n        {\n            alg_a = (int)floor(1 + 0.5);\n            rb_console_write_number((double)(alg_a));\n" +
+            "            rb_console_newline();\n        }\n    } else {\n        alg_a = (int)floor(2 + 0.5);\n    }\n" +
+            "    if ((alg_a > 1)) {\n        alg_a = (int)floor(3 + 0.5);\n    }\n    return 0;", c);
     }
 
     [Fact]
     public void CommentsAndWordsIgnoreCase()
     {
         var c = Compile("begin integer Count; % a comment; PRINT(oops\n  COUNT := 1;\n  Print(count) End");
-        Assert.Contains("int alg_count;\n    alg_count = 1;\n    rb_console_write_number((double)(alg_count));", c);
+        Assert.Contains("int alg_count;\n    alg_count = (int)floor(1 + 0.5);\n    rb_console_write_number((double)(alg_count));", c);
     }
 
     [Theory]

@@ -21,7 +21,7 @@ public class ProgramTests
     {
         var valid = Start("BEGIN INTEGER n;", "n := 2; PRINT(n * 3) END");
         Assert.Equal((0, ""), (valid.Exit, valid.Error));
-        Assert.Contains("int main(void)\n{\n    int alg_n;\n    alg_n = 2;\n", valid.Out);
+        Assert.Contains("int main(void)\n{\n    int alg_n;\n    alg_n = (int)floor(2 + 0.5);\n", valid.Out);
 
         var invalid = Start("BEGIN INTEGER n;", "m := 2 END");
         Assert.Equal((1, "", $"{invalid.File}(2,1): Error: 'm' has not been declared.\n"), (invalid.Exit, invalid.Out, invalid.Error));
@@ -46,13 +46,14 @@ public class ProgramTests
             "BEGIN INTEGER i; REAL x;",
             "  i := 4; x := i * 2.5 + 1.5;",
             "  IF x > 10 THEN PRINT(x) ELSE PRINT(0); OUT(x * 100000);",
-            "  IF i <> 4 THEN OUT(1) ELSE BEGIN OUT(-i); BEGIN PRINT(i + 1) END END",
+            "  IF i <> 4 THEN OUT(1) ELSE BEGIN OUT(-i); BEGIN PRINT(i + 1) END END;",
+            "  i := -x / 4; PRINT(i / 8)",
             "END");
         var c = Path.ChangeExtension(result.File, ".c");
         var binary = Path.ChangeExtension(result.File, null);
         File.WriteAllText(c, result.Out);
-        Assert.Equal("", Run("cc", "-include", Path.Combine(AppContext.BaseDirectory, "rb_console.c"), c, "-o", binary));
-        Assert.Equal("11.5\n1150000\n-4\n5\n", Run(binary));
+        Assert.Equal("", Run("cc", "-include", Path.Combine(AppContext.BaseDirectory, "rb_console.c"), c, "-o", binary, "-lm"));
+        Assert.Equal("11.5\n1150000\n-4\n5\n-0.375\n", Run(binary));
     }
 
     private static string Run(string command, params string[] arguments)

@@ -15,19 +15,19 @@ internal static class AlgolCGenerator
         {
             output.Append("    ").Append(declaration.Type == AlgolType.Integer ? "int" : "double").Append(' ').AppendJoin(", ", declaration.Names.Select(ToCName)).AppendLine(";");
         }
-        EmitStatements(output, program.Statements, 1);
+        EmitStatements(output, program.Statements, 1, program.Declarations.Where(d => d.Type == AlgolType.Integer).SelectMany(d => d.Names).ToHashSet(StringComparer.OrdinalIgnoreCase));
         output.Append("    return 0;\n}\n");
         return output.ToString();
     }
 
-    private static void EmitStatements(StringBuilder output, IReadOnlyList<AlgolStatement> statements, int depth)
+    private static void EmitStatements(StringBuilder output, IReadOnlyList<AlgolStatement> statements, int depth, ISet<string> integers)
     {
         foreach (var statement in statements)
         {
             var indent = new string(' ', depth * 4);
             if (statement is AlgolAssignment assignment)
             {
-                output.Append(indent).Append(ToCName(assignment.Name)).Append(" = ").Append(Expression(assignment.Value)).AppendLine(";");
+                output.Append(indent).Append(ToCName(assignment.Name)).Append(" = ").Append(integers.Contains(assignment.Name) ? $"(int)floor({Expression(assignment.Value)} + 0.5)" : Expression(assignment.Value)).AppendLine(";");
             }
             else if (statement is AlgolPrint print)
             {
@@ -37,18 +37,18 @@ internal static class AlgolCGenerator
             else if (statement is AlgolIf conditional)
             {
                 output.Append(indent).Append("if (").Append(Expression(conditional.Condition)).AppendLine(") {");
-                EmitStatements(output, [conditional.Then], depth + 1);
+                EmitStatements(output, [conditional.Then], depth + 1, integers);
                 if (conditional.Else is not null)
                 {
                     output.Append(indent).AppendLine("} else {");
-                    EmitStatements(output, [conditional.Else], depth + 1);
+                    EmitStatements(output, [conditional.Else], depth + 1, integers);
                 }
                 output.Append(indent).AppendLine("}");
             }
             else if (statement is AlgolBlock block)
             {
                 output.Append(indent).AppendLine("{");
-                EmitStatements(output, block.Statements, depth + 1);
+                EmitStatements(output, block.Statements, depth + 1, integers);
                 output.Append(indent).AppendLine("}");
             }
         }
@@ -63,6 +63,6 @@ internal static class AlgolCGenerator
         _ => throw new InvalidOperationException("Unknown ALGOL expression node.")
     };
 
-    private static string COperator(string op) => op switch { "=" => "==", "<>" or "!=" => "!=", _ => op };
+    private static string COperator(string op) => op switch { "=" => "==", "/" => "/ (double)", "<>" or "!=" => "!=", _ => op };
     private static string ToCName(string name) => "alg_" + name.ToLowerInvariant();
 }
