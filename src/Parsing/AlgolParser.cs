@@ -183,12 +183,12 @@ internal static class AlgolParser
             bool sawRelation = false;
             while (Precedence(Current.Kind) >= minimumPrecedence)
             {
-                var up = Current;
-                int tier = Precedence(up.Kind);
+                var operatorToken = Current;
+                int tier = Precedence(operatorToken.Kind);
                 if (tier == 1 && sawRelation) Error("Chained comparisons are not supported.");
                 _position++;
                 var right = ParseExpression(tier + 1); // left-associative, no comparison chain
-                left = new AlgolBinary(left, Operator(up), right, up.Line, up.Column);
+                left = new AlgolBinary(left, Operator(operatorToken), right, operatorToken.Line, operatorToken.Column);
                 sawRelation |= tier == 1;
             }
             return left;
