@@ -8,8 +8,7 @@ internal static class AlgolParser
 {
     public static AlgolProgram Parse(IReadOnlyList<AlgolToken> tokens)
     {
-        var parser = new Parser(tokens);
-        var program = parser.ParseProgram();
+        var program = new Parser(tokens).ParseProgram();
         Validate(program);
         return program;
     }
